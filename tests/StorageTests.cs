@@ -20,7 +20,7 @@ namespace GALREVAN.FileManagementService.Tests
 {
     public class StorageTests : IDisposable
     {
-        private readonly string _storagePath = Path.Combine(Path.GetTempPath(), "storage-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string _storagePath = Path.Combine(Path.GetTempPath(), "storage tests " + Guid.NewGuid().ToString("N"));
         private readonly string _today = DateTime.Now.ToString("yyyy") + "/" + DateTime.Now.ToString("MM") + "/" + DateTime.Now.ToString("dd");
         private readonly ServiceProvider _services;
 
@@ -102,6 +102,10 @@ namespace GALREVAN.FileManagementService.Tests
 
             Assert.Equal("first", new StreamReader(await provider.GetFileContentStreamAsync(byMetadata)).ReadToEnd());
             Assert.Equal("second", new StreamReader(await provider.GetFileContentStreamAsync(both)).ReadToEnd());
+
+            var windowsForm = new FileStorageProvider(new FileSettings { StoragePath = _storagePath, UseLinuxPath = false });
+            File.WriteAllText(Path.Combine(_storagePath, "root.txt"), "root");
+            Assert.Equal("root", new StreamReader(await windowsForm.GetFileContentStreamAsync(new FileEntity { FileUrl = "/root.txt" })).ReadToEnd());
         }
 
         [Fact]

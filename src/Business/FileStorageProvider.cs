@@ -108,13 +108,13 @@ namespace GALREVAN.FileManagementService.Business
             await Task.Delay(0);
             var originFilePath = this.GetStoredFilePath(fileEntity);
             var fileExtension = FileUtils.GetFileExtension(originFilePath);
-            // Preview name is built from the original path, e.g. "a/b c.pdf" becomes
-            // "a/b_c_pdf_preview.jpg".
-            var filePreviewName = originFilePath.RemoveVietnameseSign().Replace("." + fileExtension, "_" + fileExtension + "_preview.jpg").Replace(" ", "_");
+            // Preview name is built from the original file name in its folder, e.g. "a/b c.pdf"
+            // becomes "a/b_c_pdf_preview.jpg".
+            var filePreviewName = Path.Combine(Path.GetDirectoryName(originFilePath), Path.GetFileName(originFilePath).RemoveVietnameseSign().Replace("." + fileExtension, "_" + fileExtension + "_preview.jpg").Replace(" ", "_"));
 
             // The bitmap is encoded as PNG though the file name ends in .jpg.
             using (var data = bmp.Encode(SKEncodedImageFormat.Png, 90))
-            using (var stream = System.IO.File.OpenWrite(filePreviewName))
+            using (var stream = System.IO.File.Create(filePreviewName))
             {
                 data.SaveTo(stream);
                 return this.GetAbsoluteFileUrl(filePreviewName);
@@ -155,7 +155,7 @@ namespace GALREVAN.FileManagementService.Business
             }
             else
             {
-                return Path.Combine(this._fileSettings.StoragePath, fileUrl.Replace(this._fileSettings.StoragePath, "").Replace("/", "\\"));
+                return Path.Combine(this._fileSettings.StoragePath, fileUrl.Replace(this._fileSettings.StoragePath, "").Replace("/", "\\").TrimStart('\\'));
             }
         }
 
