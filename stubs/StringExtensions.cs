@@ -1,5 +1,5 @@
 // Stand-in for GALREVAN.Framework, which no registry serves: the string extension that strips
-// Vietnamese diacritics from file names and paths.
+// Vietnamese diacritics from file names.
 using System.Text;
 
 namespace GALREVAN.Framework.Common
