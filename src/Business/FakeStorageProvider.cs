@@ -29,7 +29,7 @@ namespace GALREVAN.FileManagementService.Business
             this._fileSettings = fileSettings;
         }
 
-        public Task<IActionResult> GetFileContentAsync(FileEntity fileMetaData)
+        public Task<IActionResult> GetFileContentAsync(FileEntity fileEntity)
         {
             throw new NotSupportedException();
         }
@@ -39,7 +39,7 @@ namespace GALREVAN.FileManagementService.Business
             throw new NotSupportedException();
         }
 
-        public Task<string> StoreContentAsync(FileEntity fileMetaData, Stream stream, RequestUser actor)
+        public Task<string> StoreContentAsync(FileEntity fileEntity, Stream stream, RequestUser actor)
         {
             // StoragePath and a new Guid go into the address, so each call gives a different URL.
             return Task.FromResult($"https://api.adorable.io/avatars/120/{this._fileSettings.StoragePath}-{Guid.NewGuid().ToString()}.png");

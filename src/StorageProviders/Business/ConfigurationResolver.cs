@@ -36,11 +36,11 @@ namespace GALREVAN.FileManagementService.StorageProviders.Business
         public async Task<string[]> GetSupportTypes(string applicationId)
         {
             await Task.Delay(0);
-            var supoortedType = this._configuration.GetSetting<string[]>(applicationId.ToString(), SupportTypeSettingKey);
+            var supportedTypes = this._configuration.GetSetting<string[]>(applicationId.ToString(), SupportTypeSettingKey);
             // An empty per-application list counts as unset, so the global SupportTypes apply.
-            if (supoortedType != null && supoortedType.Any())
+            if (supportedTypes != null && supportedTypes.Any())
             {
-                return supoortedType;
+                return supportedTypes;
             }
 
             return _fileSettings.SupportTypes;
