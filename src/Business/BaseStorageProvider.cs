@@ -63,9 +63,8 @@ namespace GALREVAN.FileManagementService.Business
                 DateTime.Now.ToString("MM"),
                 DateTime.Now.ToString("dd"));
 
-            var uploadfolder = Path.Combine(new[] { folder });
-            CreateDirectoryIfNeeded(uploadfolder);
-            return uploadfolder;
+            CreateDirectoryIfNeeded(folder);
+            return folder;
         }
 
 

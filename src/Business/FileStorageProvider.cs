@@ -81,7 +81,7 @@ namespace GALREVAN.FileManagementService.Business
             using (var fileStream = File.Create(fileFullPath, (int)stream.Length))
             {
                 byte[] bytesInStream = new byte[stream.Length];
-                await stream.ReadAsync(bytesInStream, 0, (int)bytesInStream.Length);
+                await stream.ReadAsync(bytesInStream, 0, bytesInStream.Length);
                 await fileStream.WriteAsync(bytesInStream, 0, bytesInStream.Length);
             }
         }
